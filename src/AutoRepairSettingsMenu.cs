@@ -214,16 +214,16 @@ public static class AutoRepairSettingsMenu
         btnLe.flexibleWidth = 0f;
 
         UnityEngine.UI.Image btnImage = btnGo.GetComponent<UnityEngine.UI.Image>();
-        UnityEngine.UI.Text txt = MakeText("Txt", btnGo.transform, ((object)entry.BoxedValue)?.ToString().ToUpper() ?? "NONE", 14, Color.white, FontStyle.Bold);
+        UnityEngine.UI.Text txt = MakeText("Txt", btnGo.transform, entry.BoxedValue?.ToString().ToUpper() ?? "NONE", 14, Color.white, FontStyle.Bold);
 
         UnityEngine.UI.Button btn = btnGo.AddComponent<UnityEngine.UI.Button>();
         RepairKeyBindListener listener = btnGo.AddComponent<RepairKeyBindListener>();
 
         Action updateUI = () =>
         {
-            txt.text = ((object)entry.BoxedValue)?.ToString().ToUpper() ?? "NONE";
-            ((UnityEngine.UI.Graphic)txt).color = Color.white;
-            ((UnityEngine.UI.Graphic)btnImage).color = new Color(0.2f, 0.25f, 0.35f, 1f);
+            txt.text = entry.BoxedValue?.ToString().ToUpper() ?? "NONE";
+            txt.color = Color.white;
+            btnImage.color = new Color(0.2f, 0.25f, 0.35f, 1f);
         };
 
         btn.onClick.AddListener(() => listener.StartListening(entry, txt, btnImage, updateUI));
@@ -254,7 +254,7 @@ public static class AutoRepairSettingsMenu
         UnityEngine.UI.LayoutElement bgLe = inputBg.AddComponent<UnityEngine.UI.LayoutElement>();
         bgLe.flexibleWidth = 1f;
 
-        string currentValStr = ((object)entry.BoxedValue)?.ToString() ?? "";
+        string currentValStr = entry.BoxedValue?.ToString() ?? "";
         UnityEngine.UI.Text txt = MakeText("Text", inputBg.transform, currentValStr, 14, Color.white, FontStyle.Normal);
         txt.alignment = TextAnchor.MiddleCenter;
 
@@ -269,7 +269,7 @@ public static class AutoRepairSettingsMenu
             else if (entry.SettingType == typeof(float) && float.TryParse(val, NumberStyles.Any, CultureInfo.InvariantCulture, out float fVal))
                 entry.BoxedValue = Mathf.Max(0f, fVal);
             else
-                inputField.text = ((object)entry.BoxedValue)?.ToString() ?? "";
+                inputField.text = entry.BoxedValue?.ToString() ?? "";
         });
 
         GameObject stepperCol = MakeRect("StepperCol", inputContainer.transform, Color.clear);
@@ -296,7 +296,7 @@ public static class AutoRepairSettingsMenu
         UnityEngine.UI.Button downButton = downBtn.AddComponent<UnityEngine.UI.Button>();
         downButton.onClick.AddListener(() => StepValue(entry, inputField, -1f));
 
-        Action refreshInputUI = () => { inputField.text = ((object)entry.BoxedValue)?.ToString() ?? ""; };
+        Action refreshInputUI = () => { inputField.text = entry.BoxedValue?.ToString() ?? ""; };
         return refreshInputUI;
     }
 
@@ -396,7 +396,7 @@ public static class AutoRepairSettingsMenu
         GameObject go = new GameObject(name);
         go.layer = 5;
         go.transform.SetParent(parent, false);
-        ((UnityEngine.UI.Graphic)go.AddComponent<UnityEngine.UI.Image>()).color = color;
+        go.AddComponent<UnityEngine.UI.Image>().color = color;
         return go;
     }
 
@@ -409,7 +409,7 @@ public static class AutoRepairSettingsMenu
         txt.text = text;
         txt.font = GetValheimFont();
         txt.fontSize = size;
-        ((UnityEngine.UI.Graphic)txt).color = color;
+        txt.color = color;
         txt.fontStyle = style;
         txt.alignment = TextAnchor.MiddleCenter;
 

@@ -296,8 +296,7 @@ public static class AutoRepairSettingsMenu
         UnityEngine.UI.Button downButton = downBtn.AddComponent<UnityEngine.UI.Button>();
         downButton.onClick.AddListener(() => StepValue(entry, inputField, -1f));
 
-        Action refreshInputUI = () => { inputField.text = entry.BoxedValue?.ToString() ?? ""; };
-        return refreshInputUI;
+        return () => { inputField.text = entry.BoxedValue?.ToString() ?? ""; };
     }
 
     private static void StepValue(ConfigEntryBase entry, UnityEngine.UI.InputField inputField, float dir)
@@ -305,9 +304,7 @@ public static class AutoRepairSettingsMenu
         if (entry.SettingType == typeof(float))
         {
             float cur = (float)entry.BoxedValue;
-            float step = 1.0f;
-
-            float newVal = Mathf.Max(0f, (float)Math.Round(cur + dir * step, 1));
+            float newVal = Mathf.Max(0f, (float)Math.Round(cur + dir, 1));
             entry.BoxedValue = newVal;
             inputField.text = newVal.ToString(CultureInfo.InvariantCulture);
         }

@@ -48,11 +48,11 @@ namespace AutoBuildingRepair
                 float tooltipWidth = _rt.rect.width > 0 ? _rt.rect.width : 360f;
                 float tooltipHeight = _rt.rect.height > 0 ? _rt.rect.height : 75f;
 
-                float canvasWidth = _canvasRt.rect.width / 2f;
-                float canvasHeight = _canvasRt.rect.height / 2f;
+                float halfCanvasWidth = _canvasRt.rect.width / 2f;
+                float halfCanvasHeight = _canvasRt.rect.height / 2f;
 
-                float posX = Mathf.Clamp(localPoint.x + offsetX, -canvasWidth, canvasWidth - tooltipWidth);
-                float posY = Mathf.Clamp(localPoint.y + offsetY, -canvasHeight + tooltipHeight, canvasHeight);
+                float posX = Mathf.Clamp(localPoint.x + offsetX, -halfCanvasWidth, halfCanvasWidth - tooltipWidth);
+                float posY = Mathf.Clamp(localPoint.y + offsetY, -halfCanvasHeight + tooltipHeight, halfCanvasHeight);
 
                 _rt.anchoredPosition = new Vector2(posX, posY);
             }
